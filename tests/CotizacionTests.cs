@@ -50,10 +50,11 @@ public class CotizacionTests(Api api) : IClassFixture<Api>
     public async Task UnaPorIdConSusLineas()
     {
         var id = await Cotizar(Linea(api.NuevoProducto("Lija"), 1), Linea(api.NuevoProducto("Brocha", 4), 2));
-        var cotizacion = (await http.GetFromJsonAsync<JsonElement>($"{Ruta}/{id}")).EnumerateArray().Single();
+        var cotizacion = await http.GetFromJsonAsync<JsonElement>($"{Ruta}/{id}");
         Assert.Equal(id, cotizacion.GetProperty("idCotizacion").GetInt32());
         Assert.Equal(18m, cotizacion.GetProperty("total").GetDecimal());
         Assert.Equal(2, cotizacion.GetProperty("detalle").GetArrayLength());
+        Assert.Equal(HttpStatusCode.NotFound, (await http.GetAsync($"{Ruta}/0")).StatusCode);
     }
 
     [Fact]

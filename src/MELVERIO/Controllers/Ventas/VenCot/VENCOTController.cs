@@ -54,7 +54,7 @@ namespace MELVERIO.Controllers.Ventas.VenCot
         {
             try
             {
-                return Ok(from c in _context.EC00100.Where(c => c.IdCotizacion == id)
+                return Ok((from c in _context.EC00100.Where(c => c.IdCotizacion == id)
                           select new
                           {
                               c.IdCotizacion,
@@ -78,7 +78,7 @@ namespace MELVERIO.Controllers.Ventas.VenCot
                                              d.Impuesto,
                                              d.Total
                                          }).ToList()
-                          }
+                          }).First()
                     );
             }
             catch
@@ -137,6 +137,8 @@ namespace MELVERIO.Controllers.Ventas.VenCot
                 EC00100 cotizacion = _context.EC00100.Where(d => d.IdCotizacion == datos.Id).First();
                 var lcotizacion = _context.EC00101.Where(d => d.IdCotizacion == datos.Id).ToList();
                 cotizacion.FechaModificacion = DateTime.Now;
+                cotizacion.Usuario = datos.Usuario;
+                cotizacion.Nombres = datos.Nombres.ToUpper();
 
                 foreach (EC00101 item in lcotizacion)
                 {
