@@ -10,7 +10,7 @@ namespace MELVERIO.Controllers.Inventarios.InvExi
     /// Routes resolve to Servicios/Inventarios/Existencia; GET and POST share the empty path.
     /// </summary>
     [Tags("Inventarios")]
-    [Route("Servicios/" + "Inventarios/" + "Existencia")]
+    [Route("Servicios/Inventarios/Existencia")]
     [ApiController]
     public class INVEXIController : ControllerBase
     {
