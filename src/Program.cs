@@ -5,9 +5,9 @@ using Microsoft.EntityFrameworkCore;
 
 
 var builder = WebApplication.CreateBuilder(args);
-// Both the context and its options are scoped, so each request gets its own context; the
-// connection string is read from the "SERVER" entry.
-builder.Services.AddDbContext<MELVERIOContext>(options => options.UseMySQL(builder.Configuration.GetConnectionString("SERVER")), contextLifetime: ServiceLifetime.Scoped, optionsLifetime: ServiceLifetime.Scoped);
+// The context is scoped, so each request gets its own context; the connection string is read
+// from the "SERVER" entry.
+builder.Services.AddDbContext<MELVERIOContext>(options => options.UseMySQL(builder.Configuration.GetConnectionString("SERVER")));
 
 
 builder.Services.AddControllers();
